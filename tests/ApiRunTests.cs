@@ -1,5 +1,7 @@
 using System.Drawing;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using APITesting;
 using Fiddler;
@@ -105,6 +107,19 @@ namespace SimpleFilter.Tests
             Host.Do(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
             Assert.Equal("BeforeTestList() cancelled the test run.", Status);
             Assert.Empty(Host.Server.Hits);
+        }
+
+        [Fact]
+        public void ARefusedConnectionFailsTheTestInsteadOfHanging()
+        {
+            TcpListener oClosed = new TcpListener(IPAddress.Loopback, 0);
+            oClosed.Start();
+            int iPort = ((IPEndPoint)oClosed.LocalEndpoint).Port;
+            oClosed.Stop();
+            Drop(Host.Load(Host.Req("/a").Replace(":" + Host.Server.Port, ":" + iPort), OK200));
+            Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
+            Assert.Equal("失败", Cell(0, 0));
+            Assert.Equal("Mismatched response code", Test(0)["api-lastfailreason"]);
         }
 
         [Theory]

@@ -133,7 +133,6 @@ public static class Rules {
             ManualResetEvent oDone = new ManualResetEvent(false);
             oS.OnCompleteTransaction += (o, e) => oDone.Set();
             Assert.True(oDone.WaitOne(20000));
-            Thread.Sleep(100);
             return oS;
         }
 
