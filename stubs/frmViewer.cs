@@ -30,6 +30,10 @@ namespace Fiddler
             for (int i = 0; i < 40; i++) tabsViews.ImageList.Images.Add(new Bitmap(16, 16));
             tabsViews.ImageList.Images.Add("checked", new Bitmap(16, 16));
             tabsViews.ImageList.Images.Add("unchecked", new Bitmap(16, 16));
+            tabsViews.MouseDown += (s, e) =>
+            {
+                for (int i = 0; i < tabsViews.TabCount; i++) if (tabsViews.GetTabRect(i).Contains(e.Location)) tabsViews.SelectedIndex = i;
+            };
             tabsViews.ContextMenuStrip = new ContextMenuStrip();
             tabsViews.ContextMenuStrip.Items.Add("Close tab", null, (s, e) => { if (null != tabsViews.SelectedTab) tabsViews.TabPages.Remove(tabsViews.SelectedTab); });
             SplitContainer oSplit = new SplitContainer { Dock = DockStyle.Fill };
