@@ -285,10 +285,7 @@ namespace Fiddler
 
         private void ReadResponse(Stream oStream)
         {
-            StringBuilder sbHead = new StringBuilder();
-            string sLine;
-            while (!string.IsNullOrEmpty(sLine = Utilities.ReadLine(oStream))) sbHead.Append(sLine).Append("\r\n");
-            HTTPResponseHeaders oHeaders = new HTTPResponseHeaders(sbHead.ToString());
+            HTTPResponseHeaders oHeaders = new HTTPResponseHeaders(Utilities.ReadHeaderBlock(oStream));
             int iCode = oHeaders.HTTPResponseCode;
             MemoryStream msBody = new MemoryStream();
             if (RequestMethod.OICEquals("HEAD") || (iCode < 200) || (204 == iCode) || (304 == iCode)) { }

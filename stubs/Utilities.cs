@@ -91,6 +91,15 @@ namespace Fiddler
             return Encoding.UTF8.GetString(listLine.ToArray()).TrimEnd('\r');
         }
 
+        /// <summary>Reads header lines up to the blank line, each ending in CRLF.</summary>
+        internal static string ReadHeaderBlock(Stream oStream)
+        {
+            StringBuilder sbHead = new StringBuilder();
+            string sLine;
+            while (!string.IsNullOrEmpty(sLine = ReadLine(oStream))) sbHead.Append(sLine).Append("\r\n");
+            return sbHead.ToString();
+        }
+
         /// <summary>Reads a chunked body and returns it decoded; copies the raw bytes to msRaw.</summary>
         internal static byte[] ReadChunked(Stream oStream, Stream msRaw)
         {
@@ -233,13 +242,11 @@ namespace Fiddler
             MemoryStream msEntry = new MemoryStream();
             using (Stream oIn = oEntry.Open()) oIn.CopyTo(msEntry);
             Stream oStream = new MemoryStream(msEntry.ToArray());
-            StringBuilder sbHead = new StringBuilder();
-            string sLine;
-            while (!string.IsNullOrEmpty(sLine = ReadLine(oStream))) sbHead.Append(sLine).Append("\r\n");
+            string sHead = ReadHeaderBlock(oStream);
             MemoryStream msBody = new MemoryStream();
             oStream.CopyTo(msBody);
             arrBody = msBody.ToArray();
-            return sbHead.ToString();
+            return sHead;
         }
 
         public static bool GetRegistryBool(RegistryKey oKey, string sName, bool bDefault)

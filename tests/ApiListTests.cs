@@ -100,7 +100,7 @@ namespace SimpleFilter.Tests
             Select(1);
             Key(Keys.Space, true);
             Assert.True(Host.Get(() => Lv.Items[1].Font.Strikeout));
-            Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
+            RunAll();
             Assert.False(Host.Server.Hits.ContainsKey("/2"));
             Key(Keys.Space, true);
             Assert.False(Host.Get(() => Lv.Items[1].Font.Strikeout));

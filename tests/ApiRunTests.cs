@@ -58,6 +58,8 @@ namespace SimpleFilter.Tests
             Host.WaitFor(() => Host.Field<Label>(Ui, "lblStatus").Text == "完成");
         }
 
+        protected void RunAll() { Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick()); }
+
         protected void Click(string sMenuItem) { Host.Do(() => Host.Field<ToolStripMenuItem>(Ui, sMenuItem).PerformClick()); }
     }
 
@@ -68,7 +70,7 @@ namespace SimpleFilter.Tests
         {
             Drop(Host.Load(Host.Req("/a?body=ok"), OK200, Host.Req("/b?body=no"), OK200, Host.Req("/c"), OK200));
             Host.Do(() => Test(2).oFlags["api-testdisabled"] = "ui");
-            Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
+            RunAll();
 
             Assert.Equal(new[] { "通过", "失败" }, new[] { Cell(0, 0), Cell(1, 0) });
             Assert.Equal(Color.DarkGreen, Host.Get(() => Lv.Items[0].ForeColor));
@@ -83,7 +85,7 @@ namespace SimpleFilter.Tests
         public void ReRunFailedAndRunSelectedReplayOnlyThoseRows()
         {
             Drop(Host.Load(Host.Req("/a"), OK200, Host.Req("/b?body=no"), OK200));
-            Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
+            RunAll();
             Host.Server.Hits.Clear();
             Run(() => Click("miRunFailedTests"));
             Assert.Equal(new[] { "/b" }, Host.Server.Hits.Keys.ToArray());
@@ -117,7 +119,7 @@ namespace SimpleFilter.Tests
             int iPort = ((IPEndPoint)oClosed.LocalEndpoint).Port;
             oClosed.Stop();
             Drop(Host.Load(Host.Req("/a").Replace(":" + Host.Server.Port, ":" + iPort), OK200));
-            Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
+            RunAll();
             Assert.Equal("失败", Cell(0, 0));
             Assert.Equal("Mismatched response code", Test(0)["api-lastfailreason"]);
         }
@@ -147,7 +149,7 @@ namespace SimpleFilter.Tests
         {
             Drop(Host.Load(Host.Req(sPath), OK200));
             Host.Do(() => Test(0)["api-validator"] = (sValidator.Length > 0) ? sValidator : null);
-            Run(() => Host.Field<Button>(Ui, "btnRun").PerformClick());
+            RunAll();
             Assert.Equal(bPasses ? "通过" : "失败", Cell(0, 0));
         }
     }

@@ -80,10 +80,7 @@ namespace SimpleFilter
 			HTTPRequestHeaders oHeaders = oS.oRequest.headers;
 			// Flags are decided before the listed headers are deleted.
 			bool bFlag = IsFlaggedByRequest(oS);
-			if (f.bDeleteRequestHeader)
-				foreach (string sName in f.slDeleteRequestHeaders) oHeaders.Remove(sName);
-			if (f.bSetRequestHeader && (f.sSetRequestHeader.Length > 0))
-				oHeaders[f.sSetRequestHeader] = f.sSetRequestHeaderValue;
+			EditHeaders(oHeaders, f.bDeleteRequestHeader, f.slDeleteRequestHeaders, f.bSetRequestHeader, f.sSetRequestHeader, f.sSetRequestHeaderValue);
 
 			if ((f.bBreakPost && oS.RequestMethod.OICEquals("POST"))
 				|| (f.bBreakQueryString && oS.RequestMethod.OICEquals("GET") && oS.fullUrl.Contains("?"))
@@ -109,10 +106,7 @@ namespace SimpleFilter
 			}
 
 			bool bFlag = IsFlaggedByResponse(oS);
-			if (f.bDeleteResponseHeader)
-				foreach (string sName in f.slDeleteResponseHeaders) oHeaders.Remove(sName);
-			if (f.bSetResponseHeader && (f.sSetResponseHeader.Length > 0))
-				oHeaders[f.sSetResponseHeader] = f.sSetResponseHeaderValue;
+			EditHeaders(oHeaders, f.bDeleteResponseHeader, f.slDeleteResponseHeaders, f.bSetResponseHeader, f.sSetResponseHeader, f.sSetResponseHeaderValue);
 
 			if (f.bBreakContentType && (f.sBreakContentType.Length > 0) && oHeaders["Content-Type"].OICContains(f.sBreakContentType))
 				oS["x-breakresponse"] = "SimpleFilter";
@@ -120,6 +114,17 @@ namespace SimpleFilter
 			if (IsHiddenByResponse(oS)) oS["ui-hide"] = "SimpleFilter";
 			if (bFlag) oS["ui-bold"] = "SimpleFilter";
 			if (f.bHeatMap) oS["ui-backcolor"] = GetHeatMapColor(oS);
+		}
+
+		/// <summary>
+		/// Deletes the listed headers, then sets the named one
+		/// </summary>
+		private static void EditHeaders(HTTPHeaders oHeaders, bool bDelete, string[] slDelete, bool bSet, string sSetName, string sSetValue)
+		{
+			if (bDelete)
+				foreach (string sName in slDelete) oHeaders.Remove(sName);
+			if (bSet && (sSetName.Length > 0))
+				oHeaders[sSetName] = sSetValue;
 		}
 
 		private static bool IsHiddenByRequest(Session oS)
