@@ -160,7 +160,8 @@ namespace Fiddler
         {
             try
             {
-                using (ZipArchive oZip = ZipFile.Open(sFilename, ZipArchiveMode.Create))
+                // File.Create replaces a file that is already there.
+                using (ZipArchive oZip = new ZipArchive(File.Create(sFilename), ZipArchiveMode.Create))
                 {
                     for (int i = 0; i < arrSessions.Length; i++)
                     {
@@ -220,8 +221,10 @@ namespace Fiddler
                         {
                             XElement xMeta;
                             using (Stream oIn = oMeta.Open()) xMeta = XElement.Load(oIn);
-                            oS.ClientBeginRequest = DateTime.Parse((string)xMeta.Attribute("ClientBeginRequest"), null, System.Globalization.DateTimeStyles.RoundtripKind);
-                            oS.ClientDoneResponse = DateTime.Parse((string)xMeta.Attribute("ClientDoneResponse"), null, System.Globalization.DateTimeStyles.RoundtripKind);
+                            // The times are optional.
+                            string sBegin = (string)xMeta.Attribute("ClientBeginRequest"), sDone = (string)xMeta.Attribute("ClientDoneResponse");
+                            if (null != sBegin) oS.ClientBeginRequest = DateTime.Parse(sBegin, null, System.Globalization.DateTimeStyles.RoundtripKind);
+                            if (null != sDone) oS.ClientDoneResponse = DateTime.Parse(sDone, null, System.Globalization.DateTimeStyles.RoundtripKind);
                             foreach (XElement xFlag in xMeta.Elements("SessionFlag")) oS[(string)xFlag.Attribute("N")] = (string)xFlag.Attribute("V");
                         }
                         listSessions.Add(oS);

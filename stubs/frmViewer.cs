@@ -133,7 +133,7 @@ namespace Fiddler
             pnlButtons.Controls.Add(btnOK);
             pnlButtons.Controls.Add(btnCancel);
             txtValue.Text = sDefault;
-            Controls.Add(new Label { Text = sPrompt, Dock = DockStyle.Fill });
+            Controls.Add(new Label { Text = sPrompt, Dock = DockStyle.Fill, UseMnemonic = false });
             Controls.Add(txtValue);
             Controls.Add(pnlButtons);
             AcceptButton = btnOK;

@@ -34,6 +34,10 @@ namespace SimpleFilter.Tests
             Point ptOnGroup = Host.Get(() => { Rectangle r = Lv.Items[0].Bounds; return new Point(r.X + 20, r.Y + r.Height / 2); });
             Drop(arrSessions.Skip(1).ToArray(), ptOnGroup);
             Assert.Equal(new[] { "G", "G", "Own" }, Host.Get(() => Lv.Items.Cast<ListViewItem>().Select(i => i.Group.Name).ToArray()));
+            Assert.Equal("G", Test(1)["ui-group"]);
+            Select(1);
+            Key(Keys.Oemplus);
+            Assert.Equal(new[] { "/2", "/1" }, Host.Get(() => Lv.Groups["G"].Items.Cast<ListViewItem>().Select(i => ((Session)i.Tag).oRequest.headers.RequestPath).ToArray()));
             Drop(Host.Load(Host.Req("/4"), OK200));
             Assert.Null(Host.Get(() => Lv.Items[3].Group));
         }
@@ -58,6 +62,9 @@ namespace SimpleFilter.Tests
             Host.AnswerPrompt(() => Click("miSetValidator"), "");
             Assert.Null(Test(0)["api-validator"]);
             Assert.Equal("", Cell(1, 4));
+            Host.AnswerPrompt(() => Click("miSetGroup"), "");
+            Assert.Null(Test(0)["ui-group"]);
+            Assert.Null(Host.Get(() => Lv.Items[1].Group));
         }
 
         [Fact]
@@ -92,11 +99,9 @@ namespace SimpleFilter.Tests
         }
 
         [Fact]
-        public void SpaceTogglesDisabledAndDeleteEmptiesTheListAndDisablesRun()
+        public void SpaceTogglesDisabledAndCtrlADeleteEmptiesAGroupedListAndDisablesRun()
         {
             Drop(Three());
-            Key(Keys.Control | Keys.A, true);
-            Assert.Equal(3, Host.Get(() => Lv.SelectedItems.Count));
             Select(1);
             Key(Keys.Space, true);
             Assert.True(Host.Get(() => Lv.Items[1].Font.Strikeout));
@@ -106,7 +111,12 @@ namespace SimpleFilter.Tests
             Assert.False(Host.Get(() => Lv.Items[1].Font.Strikeout));
             Assert.False(Test(1).oFlags.ContainsKey("api-testdisabled"));
 
-            Select(0, 1, 2);
+            Session[] arrGrouped = Three().Concat(Three()).ToArray();
+            for (int i = 0; i < arrGrouped.Length; i++) arrGrouped[i]["ui-group"] = "G" + (i % 3);
+            Drop(arrGrouped);
+            Host.Do(() => Lv.Items[6].Focused = true);
+            Key(Keys.Control | Keys.A, true);
+            Assert.Equal(9, Host.Get(() => Lv.SelectedItems.Count));
             Key(Keys.Delete, true);
             Assert.Equal(0, Host.Get(() => Lv.Items.Count));
             Assert.False(Host.Get(() => Host.Field<Button>(Ui, "btnRun").Enabled));
@@ -125,6 +135,7 @@ namespace SimpleFilter.Tests
             Utilities.AnswerFileDialog = d => sFile;
             try
             {
+                Click("miSaveAll");
                 Click("miSaveAll");
                 Host.Do(() => { Lv.Items.Clear(); Lv.Groups.Clear(); });
                 Click("miLoadTestList");

@@ -85,7 +85,9 @@ namespace SimpleFilter.Tests
         public void ReRunFailedAndRunSelectedReplayOnlyThoseRows()
         {
             Drop(Host.Load(Host.Req("/a"), OK200, Host.Req("/b?body=no"), OK200));
+            Host.Do(() => Test(1)["api-validator"] = "REGEX:^ok$");
             RunAll();
+            Assert.Equal("Regular Expression Unmatched", Test(1)["api-lastfailreason"]);
             Host.Server.Hits.Clear();
             Run(() => Click("miRunFailedTests"));
             Assert.Equal(new[] { "/b" }, Host.Server.Hits.Keys.ToArray());
@@ -97,6 +99,7 @@ namespace SimpleFilter.Tests
 
             Host.Do(() => Test(1).oRequest.headers.RequestPath = "/b?body=ok");
             Run(() => Click("miRunFailedTests"));
+            Assert.Null(Test(1)["api-lastfailreason"]);
             Run(() => Click("miRunFailedTests"));
             Assert.Equal("No failed tests to re-run.", Host.Get(() => Host.Field<ToolStripStatusLabel>(Host.UI, "sbpInfo").Text));
         }

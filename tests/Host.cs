@@ -45,6 +45,7 @@ public static class Rules {
             frmViewer oUI = null;
             Thread t = new Thread(() =>
             {
+                Application.EnableVisualStyles();
                 oUI = FiddlerApplication.Startup(new[] { "--rules", sRules, sArchive });
                 oReady.Set();
                 Application.Run(oUI);

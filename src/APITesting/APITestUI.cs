@@ -122,11 +122,17 @@ namespace APITesting
                     oS.responseCode.ToString(), oS.oFlags["api-validator"], oS.oFlags["ui-comments"] });
 
 
+                // Need to clone to avoid edits in FiddlerApplication.UI 
+                // from affecting test list.
+                oLVI.Tag = new Session(oS); 
+
                 // A session's own ui-group flag takes precedence over the group it was dropped on.
                 // Loaded and cloned tests therefore keep their saved group.
                 string sGroup = oS["ui-group"] ?? sDropGroup;
                 if (!string.IsNullOrEmpty(sGroup))
                 {
+                    // The group the test lands in is stored with it, so reordering and saving keep it.
+                    ((Session)oLVI.Tag)["ui-group"] = sGroup;
                     // Groups are looked up by name and created on first use, so tests that share a
                     // group name share one ListViewGroup.
                     ListViewGroup oLVG = lvTests.Groups[sGroup];
@@ -134,10 +140,6 @@ namespace APITesting
                         oLVG = lvTests.Groups.Add(sGroup, sGroup);
                     oLVI.Group = oLVG;
                 }
-
-                // Need to clone to avoid edits in FiddlerApplication.UI 
-                // from affecting test list.
-                oLVI.Tag = new Session(oS); 
 
                 lvTests.Items.Add(oLVI);
             }
@@ -176,6 +178,7 @@ namespace APITesting
                     oLVG = lvTests.Groups.Add(sGroup, sGroup);
                 oLVI.Group = oLVG;
             }
+            else oLVI.Group = null;
         }
 
         private void lvTests_DragOver(object sender, System.Windows.Forms.DragEventArgs e)
@@ -270,6 +273,8 @@ namespace APITesting
                     {
                         // Prepare(?) each request
                         oMRE.Reset();
+                        // A reason left by an earlier run is cleared before the replay.
+                        oS["api-lastfailreason"] = null;
                         StringDictionary headers = new StringDictionary();
                         // Tags the replayed session with the item's index at send time, so the new
                         // session can be traced to its row. Reordering after the run starts does
@@ -452,7 +457,7 @@ namespace APITesting
                 {
                 }
 
-                oS["api-lastfailreason"] = "Regular Expression Unmatched";
+                oOriginal["api-lastfailreason"] = "Regular Expression Unmatched";
                 return false;
             }
             else if ((sValidator.Length > 6) && sValidator.OICStartsWith("EXACT:"))
@@ -462,14 +467,14 @@ namespace APITesting
                 // EXACT: uses the ordinal, case-sensitive Contains. The NOT: and default branches
                 // use the case-insensitive OICContains.
                 if (sResponseBody.Contains(sExact)) return true;
-                oS["api-lastfailreason"] = "Case-Sensitive String Unmatched";
+                oOriginal["api-lastfailreason"] = "Case-Sensitive String Unmatched";
                 return false;
             }
             else if ((sValidator.Length > 4) && sValidator.OICStartsWith("NOT:"))
             {
                 string sNOT = sValidator.Substring(4);
                 if (!sResponseBody.OICContains(sNOT)) return true;
-                oS["api-lastfailreason"] = "Unexpected (NOT:) String Found";
+                oOriginal["api-lastfailreason"] = "Unexpected (NOT:) String Found";
                 return false;
             }
             else
@@ -477,7 +482,7 @@ namespace APITesting
                 // Any validator without a known prefix is treated as a case-insensitive substring
                 // that must appear in the body.
                 bool bReturn = sResponseBody.OICContains(sValidator);
-                if (!bReturn) oS["api-lastfailreason"] = "Case-insensitive String Unmatched";
+                if (!bReturn) oOriginal["api-lastfailreason"] = "Case-insensitive String Unmatched";
                 return bReturn;
             }
         }
@@ -621,8 +626,7 @@ namespace APITesting
             string sEx = oS.oFlags["ui-group"] ?? string.Empty;
 
             string s = frmPrompt.GetUserString("名称测试组", "命名这组测试:", sEx, true);
-            // An empty name removes the ui-group flag. RefreshTest does not clear an existing
-            // Group, so the row stays where it is.
+            // An empty name removes the ui-group flag, and RefreshTest takes the row out of its group.
             if (null == s) return;
 
             lvTests.BeginUpdate();
@@ -713,6 +717,9 @@ namespace APITesting
 
         private void actHistoryRemoveSelected()
         {
+            // Mono's ListView throws when the focused row is removed inside BeginUpdate, so a
+            // selected focused row loses the focus first.
+            if ((lvTests.FocusedItem != null) && lvTests.FocusedItem.Selected) lvTests.FocusedItem.Focused = false;
             lvTests.BeginUpdate();
             foreach (ListViewItem lvi in lvTests.SelectedItems)
             {
@@ -806,9 +813,6 @@ namespace APITesting
             List<ListViewItem> listTests = new List<ListViewItem>();
             foreach (ListViewItem lvi in lvTests.Items)
             {
-                // The status bar shows each item's last result text while scanning, ending with
-                // the last item's.
-                FiddlerApplication.UI.SetStatusText(lvi.SubItems[0].Text);
                 // This must equal the outcome text written by the runner exactly, or failures will
                 // not be found.
                 if (lvi.SubItems[0].Text == "失败")
