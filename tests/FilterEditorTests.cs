@@ -52,12 +52,25 @@ namespace SimpleFilter.Tests
             Assert.Equal(new[] { "a REGEX:b", "x.com; *.y.com", "2", "5", "True", "6", "X-A", "1", "True" }, arrSaved);
             Assert.Equal(5000, SimpleFilter.oFilters.iMinSize);
             string sFile = Path.Combine(Path.GetTempPath(), "sf-" + Guid.NewGuid() + ".ffx");
+            string sNotXml = Path.Combine(Path.GetTempPath(), "sf-" + Guid.NewGuid() + ".txt");
+            File.WriteAllText(sNotXml, "not a filter set");
             Utilities.AnswerFileDialog = d => sFile;
             try
             {
+                Host.Do(() => { SimpleFilter.oFilters.bShowOnlyPID = true; SimpleFilter.oFilters.iShowOnlyPID = 5; });
                 Host.Do(() => Host.Field<ToolStripMenuItem>(Editor, "tsmiSave").PerformClick());
+                Host.Do(() => SimpleFilter.oFilters.bShowOnlyPID = false);
                 Change("zzz", "other", 1, 7, 0, "X-B: 2");
                 Host.Do(() => Host.Field<ToolStripMenuItem>(Editor, "tsmiLoad").PerformClick());
+                Assert.Equal(arrSaved, Shown());
+                Assert.False(SimpleFilter.oFilters.bShowOnlyPID);
+
+                Utilities.AnswerFileDialog = d => sNotXml;
+                IAsyncResult oLoad = Host.UI.BeginInvoke(new Action(() => Host.Field<ToolStripMenuItem>(Editor, "tsmiLoad").PerformClick()));
+                Func<Form> fnReport = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                Host.WaitFor(() => null != fnReport());
+                Host.Do(() => fnReport().Close());
+                Host.UI.EndInvoke(oLoad);
             }
             finally { Utilities.AnswerFileDialog = null; }
             Assert.Equal(arrSaved, Shown());
@@ -104,10 +117,17 @@ namespace SimpleFilter.Tests
             Host.WaitFor(() => !SimpleFilter.oFilters._bFilterListIsDirty);
             Host.WaitFor(() => !Host.Listed(Host.Archived[0]));
 
-            Host.Do(() => C<CheckBox>("cbHideSuccess").Checked = false);
-            Host.WaitFor(() => Host.Listed(Host.Archived[0]));
             Host.Do(() => C<CheckBox>("cbEnable").Checked = false);
+            Host.WaitFor(() => Host.Listed(Host.Archived[0]));
             Assert.Equal("unchecked", Host.Get(() => SimpleFilter.myTabPage.ImageKey));
+            Assert.False(Host.Get(() =>
+            {
+                C<TextBox>("txtHostList").Text = "a.com";
+                Host.Call(Editor, "txtHostList_Leave", null, EventArgs.Empty);
+                SimpleFilter.oFilters._bFilterListIsDirty = false;
+                Host.Call(Editor, "txtHostList_Leave", null, EventArgs.Empty);
+                return SimpleFilter.oFilters._bFilterListIsDirty;
+            }));
         }
     }
 }

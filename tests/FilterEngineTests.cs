@@ -152,6 +152,12 @@ namespace SimpleFilter.Tests
             oS.ClientDoneResponse = oS.ClientBeginRequest.AddSeconds(2);
             Host.Do(() => SimpleFilter.RunFiltersNow(new[] { oS }));
             Assert.Equal("#FFB0B0", oS["ui-backcolor"]);
+            Session oAzure = Host.Load(Host.Req("/a"), "HTTP/1.1 200 OK\r\n\r\n")[0];
+            oAzure["ui-backcolor"] = "Azure";
+            f.bHeatMap = false;
+            Host.Do(() => SimpleFilter.RunFiltersNow(new[] { oS, oAzure }));
+            Assert.Null(oS["ui-backcolor"]);
+            Assert.Equal("Azure", oAzure["ui-backcolor"]);
         }
 
         [Fact]
@@ -173,7 +179,7 @@ namespace SimpleFilter.Tests
         }
 
         [Fact]
-        public void FiltersOffChangeNothing()
+        public void FiltersOffChangeNothingAndARerunClearsWhatTheySet()
         {
             f.bHideSuccess = f.bDeleteRequestHeader = f.bSetResponseHeader = true;
             f.AssignDeleteRequestHeadersList("X-Del");
@@ -183,8 +189,13 @@ namespace SimpleFilter.Tests
             Assert.False(Hidden(oS));
             Assert.Equal("1", Host.Server.Received["/off"]["X-Del"]);
             Assert.False(oS.oResponse.headers.Exists("X-New"));
+            f.bEnabled = true;
+            Host.Do(() => SimpleFilter.RunFiltersNow(new[] { oS }));
+            Assert.True(Hidden(oS));
+            f.bEnabled = false;
             Host.Do(() => SimpleFilter.RunFiltersNow(new[] { oS }));
             Assert.False(Hidden(oS));
+            Assert.True(Host.Listed(oS));
         }
     }
 }

@@ -715,6 +715,7 @@ namespace SimpleFilter
 			this.lblUnsaved.Visible = false;
 			this.txtHostList.BackColor = Color.FromKnownColor(KnownColor.Window);
 			RecalcHostList();
+			_bHostTextBoxDirty = false;
 			SimpleFilter.oFilters._bFilterListIsDirty = true; 
 		}
 

@@ -95,14 +95,23 @@ namespace SimpleFilter
 		public string GetDeleteResponseHeadersList() { return String.Join(" ", slDeleteResponseHeaders); }
 
 		/// <summary>
-		/// Writes every setting, the host list included, to a .ffx file
+		/// Whether a setting goes into a .ffx file: not the dirty flag, and not the process filter,
+		/// whose process id means nothing once that process has ended
+		/// </summary>
+		private static bool IsStored(FieldInfo oField)
+		{
+			return (null != oField) && !oField.Name.StartsWith("_") && !oField.Name.EndsWith("ShowOnlyPID");
+		}
+
+		/// <summary>
+		/// Writes every stored setting, the host list included, to a .ffx file
 		/// </summary>
 		public void SaveToFile(string sFilename)
 		{
 			XElement xFilters = new XElement("SimpleFilter");
 			foreach (FieldInfo oField in GetType().GetFields())
 			{
-				if (oField.Name.StartsWith("_")) continue;
+				if (!IsStored(oField)) continue;
 				object oValue = oField.GetValue(this);
 				string sValue = (oValue is string[]) ? String.Join(" ", (string[])oValue)
 					: Convert.ToString(oValue, CultureInfo.InvariantCulture) ?? String.Empty;
@@ -112,21 +121,28 @@ namespace SimpleFilter
 		}
 
 		/// <summary>
-		/// Reads back the settings a .ffx file holds
+		/// Reads back the settings a .ffx file holds; a file that can't be read is reported
 		/// </summary>
 		public void LoadFromFile(string sFilename)
 		{
-			foreach (XElement xSetting in XElement.Load(sFilename).Elements("Setting"))
+			try
 			{
-				FieldInfo oField = GetType().GetField((string)xSetting.Attribute("Name"));
-				if ((null == oField) || oField.Name.StartsWith("_")) continue;
-				string sValue = (string)xSetting.Attribute("Value");
-				Type tField = oField.FieldType;
-				object oValue = (tField == typeof(string[])) ? SplitList(sValue)
-					: (tField == typeof(HostList)) ? new HostList(sValue)
-					: tField.IsEnum ? Enum.Parse(tField, sValue)
-					: Convert.ChangeType(sValue, tField, CultureInfo.InvariantCulture);
-				oField.SetValue(this, oValue);
+				foreach (XElement xSetting in XElement.Load(sFilename).Elements("Setting"))
+				{
+					FieldInfo oField = GetType().GetField((string)xSetting.Attribute("Name"));
+					if (!IsStored(oField)) continue;
+					string sValue = (string)xSetting.Attribute("Value");
+					Type tField = oField.FieldType;
+					object oValue = (tField == typeof(string[])) ? SplitList(sValue)
+						: (tField == typeof(HostList)) ? new HostList(sValue)
+						: tField.IsEnum ? Enum.Parse(tField, sValue)
+						: Convert.ChangeType(sValue, tField, CultureInfo.InvariantCulture);
+					oField.SetValue(this, oValue);
+				}
+			}
+			catch (Exception eX)
+			{
+				FiddlerApplication.ReportException(eX, "Load filterset", "The filter set could not be read.");
 			}
 		}
 	}

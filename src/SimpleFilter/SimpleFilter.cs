@@ -17,6 +17,8 @@ namespace SimpleFilter
 		private const int HEATMAP_FAST_MS = 50;
 		private const int HEATMAP_MEDIUM_MS = 300;
 		private const int HEATMAP_SLOW_MS = 1000;
+		// The heat map's colours, fastest first.
+		private static readonly string[] HEATMAP_COLORS = { "#E8FFE8", "#FFFFD0", "#FFD8A0", "#FFB0B0" };
 
 		private FiltersEditor oEditor;
 		private Timer tmrApplyChanges;
@@ -53,17 +55,20 @@ namespace SimpleFilter
 		}
 
 		/// <summary>
-		/// Decides again, for sessions already captured, what can be decided after the fact
+		/// Decides again, for sessions already captured, what can be decided after the fact. With
+		/// the filters off, what they set is cleared, so the sessions show as captured.
 		/// </summary>
 		public static void RunFiltersNow(Session[] oSessions)
 		{
-			if (!oFilters.bEnabled) return;
+			bool bOn = oFilters.bEnabled;
 			foreach (Session oS in oSessions)
 			{
 				bool bHasResponse = (null != oS.oResponse.headers);
-				SetOrClear(oS, "ui-hide", IsHiddenByRequest(oS) || (bHasResponse && IsHiddenByResponse(oS)));
-				SetOrClear(oS, "ui-bold", IsFlaggedByRequest(oS) || (bHasResponse && IsFlaggedByResponse(oS)));
-				if (oFilters.bHeatMap && bHasResponse) oS["ui-backcolor"] = GetHeatMapColor(oS);
+				SetOrClear(oS, "ui-hide", bOn && (IsHiddenByRequest(oS) || (bHasResponse && IsHiddenByResponse(oS))));
+				SetOrClear(oS, "ui-bold", bOn && (IsFlaggedByRequest(oS) || (bHasResponse && IsFlaggedByResponse(oS))));
+				if (bOn && oFilters.bHeatMap && bHasResponse) oS["ui-backcolor"] = GetHeatMapColor(oS);
+				// Only the heat map's own colour is removed; a colour set elsewhere stays.
+				else if (Array.IndexOf(HEATMAP_COLORS, oS["ui-backcolor"]) >= 0) oS["ui-backcolor"] = null;
 				oS.RefreshUI();
 			}
 		}
@@ -224,10 +229,10 @@ namespace SimpleFilter
 		private static string GetHeatMapColor(Session oS)
 		{
 			double dMS = (oS.ClientDoneResponse - oS.ClientBeginRequest).TotalMilliseconds;
-			if (dMS < HEATMAP_FAST_MS) return "#E8FFE8";
-			if (dMS < HEATMAP_MEDIUM_MS) return "#FFFFD0";
-			if (dMS < HEATMAP_SLOW_MS) return "#FFD8A0";
-			return "#FFB0B0";
+			if (dMS < HEATMAP_FAST_MS) return HEATMAP_COLORS[0];
+			if (dMS < HEATMAP_MEDIUM_MS) return HEATMAP_COLORS[1];
+			if (dMS < HEATMAP_SLOW_MS) return HEATMAP_COLORS[2];
+			return HEATMAP_COLORS[3];
 		}
 	}
 }
