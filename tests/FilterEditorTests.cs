@@ -66,11 +66,8 @@ namespace SimpleFilter.Tests
                 Assert.False(SimpleFilter.oFilters.bShowOnlyPID);
 
                 Utilities.AnswerFileDialog = d => sNotXml;
-                IAsyncResult oLoad = Host.UI.BeginInvoke(new Action(() => Host.Field<ToolStripMenuItem>(Editor, "tsmiLoad").PerformClick()));
-                Func<Form> fnReport = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                Host.WaitFor(() => null != fnReport());
-                Host.Do(() => fnReport().Close());
-                Host.UI.EndInvoke(oLoad);
+                Host.AnswerDialog(() => Host.Field<ToolStripMenuItem>(Editor, "tsmiLoad").PerformClick(),
+                    f => f.GetType().Name == "MessageBoxForm", f => f.Close());
             }
             finally { Utilities.AnswerFileDialog = null; }
             Assert.Equal(arrSaved, Shown());

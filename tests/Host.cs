@@ -90,15 +90,20 @@ public static class Rules {
         /// <summary>Starts the action, then answers the prompt it shows (null cancels).</summary>
         public static void AnswerPrompt(Action a, string sAnswer)
         {
-            IAsyncResult oRun = UI.BeginInvoke(a);
-            WaitFor(() => Application.OpenForms.OfType<frmPrompt>().Any());
-            Do(() =>
+            AnswerDialog(a, f => f is frmPrompt, oPrompt =>
             {
-                frmPrompt oPrompt = Application.OpenForms.OfType<frmPrompt>().First();
                 if (null == sAnswer) { ((Button)oPrompt.CancelButton).PerformClick(); return; }
                 oPrompt.Controls.OfType<TextBox>().First().Text = sAnswer;
                 ((Button)oPrompt.AcceptButton).PerformClick();
             });
+        }
+
+        /// <summary>Starts the action, waits for the dialog it shows, then answers it.</summary>
+        public static void AnswerDialog(Action a, Func<Form, bool> fnIsDialog, Action<Form> fnAnswer)
+        {
+            IAsyncResult oRun = UI.BeginInvoke(a);
+            WaitFor(() => Application.OpenForms.Cast<Form>().Any(fnIsDialog));
+            Do(() => fnAnswer(Application.OpenForms.Cast<Form>().First(fnIsDialog)));
             UI.EndInvoke(oRun);
         }
 
