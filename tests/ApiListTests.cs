@@ -91,11 +91,14 @@ namespace SimpleFilter.Tests
         public void CloneAddsIndependentCopies()
         {
             Drop(Three().Take(2).ToArray());
+            Select(0);
+            Host.AnswerPrompt(() => Key(Keys.V), "");
             Select(0, 1);
             Key(Keys.D);
             Assert.Equal(new[] { "/1", "/2", "/1", "/2" }, Paths());
             Host.Do(() => Test(2)["ui-comments"] = "changed");
             Assert.Null(Test(0)["ui-comments"]);
+            Assert.Null(Test(0)["api-validator"]);
         }
 
         [Fact]

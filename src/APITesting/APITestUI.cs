@@ -939,8 +939,8 @@ namespace APITesting
             if (lvisToClone.Count < 1) return;
             Session[] items = new Session[lvisToClone.Count];
             for (int i = 0; i < lvisToClone.Count; i++)
-                items[i] = (Session)lvisToClone[i].Tag;    // Uses tag property to store the Session (HTTP transaction)
-            // AddTests copies each session again, so a clone is independent of its source.
+                items[i] = new Session((Session)lvisToClone[i].Tag);    // Uses tag property to store the Session (HTTP transaction)
+            // AddTests gets copies, so the defaults it sets leave the source untouched.
             AddTests(items, null);  // No group yet
         }
 
