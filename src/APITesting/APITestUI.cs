@@ -112,19 +112,19 @@ namespace APITesting
                 // they are skipped.
                 if ((null == oS.oRequest.headers) || (null == oS.oResponse.headers)) continue;
 
+                // Need to clone to avoid edits in FiddlerApplication.UI 
+                // from affecting test list.
+                Session oTest = new Session(oS);
+
                 // Set Defaults
-                if (string.IsNullOrEmpty(oS.oFlags["api-validator"]))
-                    oS.oFlags["api-validator"] = "{body}";
+                if (string.IsNullOrEmpty(oTest.oFlags["api-validator"]))
+                    oTest.oFlags["api-validator"] = "{body}";
 
                 // The subitem order must match the column order (last result, method, URL, code,
                 // validator, comments). RefreshTest writes by these same indexes.
                 ListViewItem oLVI = new ListViewItem(new string[] { oS["api-lastresult"], oS.RequestMethod, oS.fullUrl, 
-                    oS.responseCode.ToString(), oS.oFlags["api-validator"], oS.oFlags["ui-comments"] });
-
-
-                // Need to clone to avoid edits in FiddlerApplication.UI 
-                // from affecting test list.
-                oLVI.Tag = new Session(oS); 
+                    oS.responseCode.ToString(), oTest.oFlags["api-validator"], oS.oFlags["ui-comments"] });
+                oLVI.Tag = oTest;
 
                 // A session's own ui-group flag takes precedence over the group it was dropped on.
                 // Loaded and cloned tests therefore keep their saved group.
@@ -132,7 +132,7 @@ namespace APITesting
                 if (!string.IsNullOrEmpty(sGroup))
                 {
                     // The group the test lands in is stored with it, so reordering and saving keep it.
-                    ((Session)oLVI.Tag)["ui-group"] = sGroup;
+                    oTest["ui-group"] = sGroup;
                     // Groups are looked up by name and created on first use, so tests that share a
                     // group name share one ListViewGroup.
                     ListViewGroup oLVG = lvTests.Groups[sGroup];
@@ -939,8 +939,8 @@ namespace APITesting
             if (lvisToClone.Count < 1) return;
             Session[] items = new Session[lvisToClone.Count];
             for (int i = 0; i < lvisToClone.Count; i++)
-                items[i] = new Session((Session)lvisToClone[i].Tag);    // Uses tag property to store the Session (HTTP transaction)
-            // AddTests gets copies, so the defaults it sets leave the source untouched.
+                items[i] = (Session)lvisToClone[i].Tag;    // Uses tag property to store the Session (HTTP transaction)
+            // AddTests copies each session again, so a clone is independent of its source.
             AddTests(items, null);  // No group yet
         }
 
