@@ -152,6 +152,8 @@ namespace Fiddler
         public HTTPResponseHeaders headers;
     }
 
+    public enum SessionStates { Created, Done }
+
     public class Session
     {
         public StringDictionary oFlags = new StringDictionary();
@@ -163,7 +165,6 @@ namespace Fiddler
         public DateTime ClientBeginRequest, ClientDoneResponse;
 
         private EventHandler _OnCompleteTransaction;
-        private bool _bComplete;
 
         public Session(HTTPRequestHeaders oRequestHeaders, byte[] arrRequestBody)
         {
@@ -181,7 +182,7 @@ namespace Fiddler
             foreach (string sKey in oSource.oFlags.Keys) oFlags[sKey] = oSource.oFlags[sKey];
             ClientBeginRequest = oSource.ClientBeginRequest;
             ClientDoneResponse = oSource.ClientDoneResponse;
-            _bComplete = oSource._bComplete;
+            state = oSource.state;
         }
 
         /// <summary>A session flag; null when unset, and setting null removes it.</summary>
@@ -228,18 +229,13 @@ namespace Fiddler
             return oEnc.GetString(arrBody);
         }
 
-        /// <summary>Raised once the response is in. A handler added after that runs at once, so a
-        /// caller that attaches just after SendRequest returned never misses it.</summary>
+        /// <summary>Created, then Done once the response is in.</summary>
+        public SessionStates state;
+
+        /// <summary>Raised once the response is in, to the handlers attached by then.</summary>
         public event EventHandler OnCompleteTransaction
         {
-            add
-            {
-                lock (this)
-                {
-                    if (!_bComplete) { _OnCompleteTransaction += value; return; }
-                }
-                value(this, EventArgs.Empty);
-            }
+            add { lock (this) _OnCompleteTransaction += value; }
             remove { lock (this) _OnCompleteTransaction -= value; }
         }
 
@@ -275,7 +271,7 @@ namespace Fiddler
             EventHandler oHandlers;
             lock (this)
             {
-                _bComplete = true;
+                state = SessionStates.Done;
                 oHandlers = _OnCompleteTransaction;
                 _OnCompleteTransaction = null;
             }

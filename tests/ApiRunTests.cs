@@ -121,9 +121,11 @@ namespace SimpleFilter.Tests
             oClosed.Start();
             int iPort = ((IPEndPoint)oClosed.LocalEndpoint).Port;
             oClosed.Stop();
-            Drop(Host.Load(Host.Req("/a").Replace(":" + Host.Server.Port, ":" + iPort), OK200));
-            RunAll();
-            Assert.Equal("失败", Cell(0, 0));
+            // Refused at once, a replay often finishes before the runner attaches its handler.
+            string[] arrTest = { Host.Req("/a").Replace(":" + Host.Server.Port, ":" + iPort), OK200 };
+            Drop(Host.Load(Enumerable.Repeat(arrTest, 40).SelectMany(a => a).ToArray()));
+            for (int i = 0; i < 3; i++) RunAll();
+            Assert.Equal("失败", Cell(39, 0));
             Assert.Equal("Mismatched response code", Test(0)["api-lastfailreason"]);
         }
 

@@ -138,6 +138,7 @@ public static class Rules {
             Session oS = FiddlerApplication.oProxy.SendRequest(new HTTPRequestHeaders(sRawRequest), Encoding.UTF8.GetBytes(sBody), null);
             ManualResetEvent oDone = new ManualResetEvent(false);
             oS.OnCompleteTransaction += (o, e) => oDone.Set();
+            if (oS.state >= SessionStates.Done) oDone.Set();
             Assert.True(oDone.WaitOne(20000));
             return oS;
         }

@@ -284,8 +284,11 @@ namespace APITesting
                         Session oNew = FiddlerApplication.oProxy.SendRequest(oS.oRequest.headers, oS.requestBodyBytes, headers);
                         // The handler closes over oS, oNew and aLVI for this iteration. Results
                         // are written to the stored baseline session (oS), not to the replay.
-                        oNew.OnCompleteTransaction += delegate(object o, EventArgs scEA)
+                        int iHandled = 0;
+                        EventHandler oOnComplete = delegate(object o, EventArgs scEA)
                         {
+                            // Runs once, whether the event or the check below calls it.
+                            if (0 != Interlocked.Exchange(ref iHandled, 1)) return;
                             bool bPassed = false;
 
                             // Validate the response 
@@ -319,6 +322,10 @@ namespace APITesting
                             }
                             oMRE.Set();
                         };
+                        oNew.OnCompleteTransaction += oOnComplete;
+                        // The replay may have finished before the handler was attached; the host
+                        // then raised the event without it.
+                        if (oNew.state >= SessionStates.Done) oOnComplete(oNew, EventArgs.Empty);
                         // Blocks this runner until the OnCompleteTransaction handler above calls
                         // Set for this request.
                         oMRE.WaitOne();
