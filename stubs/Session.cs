@@ -182,7 +182,6 @@ namespace Fiddler
             foreach (string sKey in oSource.oFlags.Keys) oFlags[sKey] = oSource.oFlags[sKey];
             ClientBeginRequest = oSource.ClientBeginRequest;
             ClientDoneResponse = oSource.ClientDoneResponse;
-            state = oSource.state;
         }
 
         /// <summary>A session flag; null when unset, and setting null removes it.</summary>
