@@ -337,12 +337,12 @@ namespace SimpleFilter
 			if (txtSetRequestHeader.Text.Contains(":"))
 			{
 				string sTypedIntoRequestHeaderField = txtSetRequestHeader.Text;
-				string sRequestHeaderValue = Utilities.TrimAfter(sTypedIntoRequestHeaderField, ':').Trim();
+				string sRequestHeaderName = Utilities.TrimAfter(sTypedIntoRequestHeaderField, ':').Trim();
 				string sAfter = Utilities.TrimBefore(sTypedIntoRequestHeaderField, ':').Trim();
 				// An empty part after the colon leaves the existing value untouched. Typing
 				// "Accept:" alone therefore only strips the colon.
 				if (sAfter.Length > 0) txtSetRequestHeaderValue.Text = sAfter;
-				txtSetRequestHeader.Text = sRequestHeaderValue;
+				txtSetRequestHeader.Text = sRequestHeaderName;
 				txtSetRequestHeaderValue.Focus();
 			}
 
@@ -368,10 +368,10 @@ namespace SimpleFilter
 			if (txtSetResponseHeader.Text.Contains(":"))
 			{
 				string sTypedIntoResponseHeaderField = txtSetResponseHeader.Text;
-				string sResponseHeaderValue = Utilities.TrimAfter(sTypedIntoResponseHeaderField, ':').Trim();
+				string sResponseHeaderName = Utilities.TrimAfter(sTypedIntoResponseHeaderField, ':').Trim();
 				string sAfter = Utilities.TrimBefore(sTypedIntoResponseHeaderField, ':').Trim();
 				if (sAfter.Length > 0) txtSetResponseHeaderValue.Text = sAfter;
-				txtSetResponseHeader.Text = sResponseHeaderValue;
+				txtSetResponseHeader.Text = sResponseHeaderName;
 				txtSetResponseHeaderValue.Focus();
 			}
 
