@@ -435,7 +435,7 @@ namespace SimpleFilter
 
 		private void cbxResponseType_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			SimpleFilter.oFilters.iResponseType = ((int)this.cbxResponseType.SelectedIndex);
+			SimpleFilter.oFilters.iResponseType = this.cbxResponseType.SelectedIndex;
 			SimpleFilter.oFilters._bFilterListIsDirty = true;
 		}
 
@@ -480,7 +480,7 @@ namespace SimpleFilter
 			try { this.cbxHostAction.SelectedIndex = (int)SimpleFilter.oFilters.iFilterActions; }
 			catch (Exception) { }
 
-			try { this.cbxShowOnlyZone.SelectedIndex = (int)SimpleFilter.oFilters.iShowOnlyZone; }
+			try { this.cbxShowOnlyZone.SelectedIndex = SimpleFilter.oFilters.iShowOnlyZone; }
 			catch (Exception) { }
 
 			
@@ -510,7 +510,7 @@ namespace SimpleFilter
 			this.cbHideLargerThan.Checked = SimpleFilter.oFilters.bUseMaxSize;
 			// The index is stored straight from the combo, so it is only valid while the item
 			// order above is unchanged. An out-of-range index is ignored.
-			try { this.cbxResponseType.SelectedIndex = (int)SimpleFilter.oFilters.iResponseType;}
+			try { this.cbxResponseType.SelectedIndex = SimpleFilter.oFilters.iResponseType;}
 			catch(Exception){}
 
 			this.cbBlockScript.Checked = SimpleFilter.oFilters.bBlockScript;
@@ -617,7 +617,7 @@ namespace SimpleFilter
 			}
 			else if (Int32.TryParse(Utilities.TrimAfter(Utilities.TrimBefore(this.cbxProcessID.SelectedItem.ToString(), ':'), ' '), out iValue))
 			{
-				SimpleFilter.oFilters.iShowOnlyPID = (int)iValue;
+				SimpleFilter.oFilters.iShowOnlyPID = iValue;
 			}
 			SimpleFilter.oFilters._bFilterListIsDirty = true;
 		}
