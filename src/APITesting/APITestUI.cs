@@ -951,7 +951,7 @@ namespace APITesting
             AddTests(items, null);  // No group yet
         }
 
-        private Stream SetDocStream(string resourceName)
+        private Stream GetDocStream(string resourceName)
         {
             return Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
         }
@@ -987,12 +987,12 @@ namespace APITesting
                     if (Utilities.GetRegistryBool(currentUserKey, IsBlueAPITestAdRegistryKey, false))
                     {
                         FiddlerApplication.oTelemetry.TrackEvent("APITestAdColor.BlueAd");
-                        docStream = SetDocStream(BlueAdHtml);
+                        docStream = GetDocStream(BlueAdHtml);
                     }
                     else
                     {
                         FiddlerApplication.oTelemetry.TrackEvent("APITestAdColor.YellowAd");
-                        docStream = SetDocStream(YellowAdHtml);
+                        docStream = GetDocStream(YellowAdHtml);
                     }
                 }
                 else
@@ -1006,12 +1006,12 @@ namespace APITesting
                     if (isBlue)
                     {
                         FiddlerApplication.oTelemetry.TrackEvent("APITestAdColor.BlueAd");
-                        docStream = SetDocStream(BlueAdHtml);
+                        docStream = GetDocStream(BlueAdHtml);
                     }
                     else
                     {
                         FiddlerApplication.oTelemetry.TrackEvent("APITestAdColor.YellowAd");
-                        docStream = SetDocStream(YellowAdHtml);
+                        docStream = GetDocStream(YellowAdHtml);
                     }
                     Utilities.SetRegistryString(currentUserKey, IsBlueAPITestAdRegistryKey, isBlue.ToString());
                 }
