@@ -949,8 +949,8 @@ namespace SimpleFilter
 			btnActions.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			btnActions.TextImageRelation = TextImageRelation.ImageBeforeText;
 			btnActions.UseVisualStyleBackColor = true;
-			btnActions.Click += new EventHandler(btnOptions_Click);
-			btnActions.MouseDown += new MouseEventHandler(btnOptions_MouseDown);
+			btnActions.Click += new EventHandler(btnActions_Click);
+			btnActions.MouseDown += new MouseEventHandler(btnActions_MouseDown);
 			// 
 			// mnuActions
 			// 

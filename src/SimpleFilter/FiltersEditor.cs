@@ -636,7 +636,7 @@ namespace SimpleFilter
 		/// <summary>
 		/// Open a menu to allow choosing various options
 		/// </summary>
-		private void btnOptions_Click(object sender, EventArgs e)
+		private void btnActions_Click(object sender, EventArgs e)
 		{
 			// Both Click and MouseDown open the menu. This check stops Click from reopening a menu
 			// that MouseDown has already shown.
@@ -647,7 +647,7 @@ namespace SimpleFilter
 		/// <summary>
 		/// Open a menu to allow choosing various options
 		/// </summary>
-		private void btnOptions_MouseDown(object sender, MouseEventArgs e)
+		private void btnActions_MouseDown(object sender, MouseEventArgs e)
 		{
 			this.mnuActions.Show(this.btnActions, new Point(0, this.btnActions.Height));
 		}
